@@ -354,22 +354,28 @@ namespace CausticsGeneratorGUI
             xr.DtdProcessing = DtdProcessing.Ignore;
             // CanDeserialize checks the root element against the XmlRoot name, so only files whose
             // root is CausticsGenerator are loaded.
-            if (serializer.CanDeserialize(xr) == true)
+            try
             {
-                ProjectSerializer project = new ProjectSerializer();
-                project = (ProjectSerializer)serializer.Deserialize(xr);
-                // The values are copied into the existing Parameters object, which parameterView
-                // is already bound to.
-                project.SetData(this);
-            } 
-            else 
-            {
-                MessageBox.Show("The file '" + filename + "' is not a valid Caustics Generator.", "Caustics Generator", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-            file.Close();
+                if (serializer.CanDeserialize(xr) == true)
+                {
+                    ProjectSerializer project = new ProjectSerializer();
+                    project = (ProjectSerializer)serializer.Deserialize(xr);
+                    // The values are copied into the existing Parameters object, which parameterView
+                    // is already bound to.
+                    project.SetData(this);
 
-            // Set project filename.
-            currentProjectFile = filename;            
+                    // Set project filename.
+                    currentProjectFile = filename;
+                }
+                else
+                {
+                    MessageBox.Show("The file '" + filename + "' is not a valid Caustics Generator.", "Caustics Generator", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+            }
+            finally
+            {
+                file.Close();
+            }
         }
 
         private void SaveButton_Click(object sender, RoutedEventArgs e)

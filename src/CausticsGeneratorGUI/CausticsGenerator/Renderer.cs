@@ -77,14 +77,16 @@ namespace CausticsGeneratorGUI.CausticsGenerator
             RenderProcess renderProcess = null;
             
             // Look for the associated RenderProcess
-            foreach (RenderProcess rp in renderProcesses)
-                if (rp.Process == process)
-                {
-                    renderProcess = rp;
-                    break;
-                }
+            lock (renderProcesses)
+                foreach (RenderProcess rp in renderProcesses)
+                    if (rp.Process == process)
+                    {
+                        renderProcess = rp;
+                        break;
+                    }
 
-            // Clean up
+            // Clean up once the end of output has been handled, as Close stops the reading.
+            process.WaitForExit();
             process.Close();
             process.Dispose();
         }
@@ -187,6 +189,7 @@ namespace CausticsGeneratorGUI.CausticsGenerator
         public void BeginRenderFrame(int frameNumber)
         {
             String voptions;
+            RenderProcess renderProcess = null;
 
             // Setup options
             voptions = (parameters.SaveAsBmpOutput ? "--bmp " : "") +
@@ -231,7 +234,7 @@ namespace CausticsGeneratorGUI.CausticsGenerator
                 process.OutputDataReceived += RenderProcess_OutputDataReceived;
                 process.Exited += RenderProcess_Exited;
 
-                RenderProcess renderProcess = new RenderProcess();
+                renderProcess = new RenderProcess();
                 renderProcess.Frame.FrameNr = frameNumber;
                 renderProcess.Frame.IsRendering = true;
                 renderProcess.Frame.IsValid = false;
@@ -255,6 +258,16 @@ namespace CausticsGeneratorGUI.CausticsGenerator
             catch (Exception exception)
             {
                 MessageBox.Show("Failed to launch external renderer CausticsGeneratorCmd.exe\n\n" + exception.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+
+                // The frame never started, so it ends here as it would at the end of its output.
+                if (renderProcess != null)
+                {
+                    renderProcess.Frame.IsRendering = false;
+                    OnRenderComplete(renderProcess.Frame);
+
+                    lock (renderProcesses)
+                        renderProcesses.Remove(renderProcess);
+                }
             }
         }
 
@@ -281,7 +294,10 @@ namespace CausticsGeneratorGUI.CausticsGenerator
         {
             lock (renderProcesses)
                 foreach (RenderProcess renderProcess in renderProcesses)
-                    renderProcess.Process.Kill();
+                {
+                    try { renderProcess.Process.Kill(); }
+                    catch (Exception) { }
+                }
         }
 
         /// <summary>

@@ -62,10 +62,12 @@ namespace Microsoft.Windows.Controls
             ToggleButton c = (ToggleButton) control;
 
             // IsChecked is a nullable bool. Null, from a three-state button, maps to
-            // Indeterminate, true to Checked and false to Unchecked.
+            // Indeterminate (or Unchecked where the template has no Indeterminate state), true to
+            // Checked and false to Unchecked.
             if (c.IsChecked == null)
             {
-                VisualStateManager.GoToState(c, "Indeterminate", useTransitions);
+                if (!VisualStateManager.GoToState(c, "Indeterminate", useTransitions))
+                    VisualStateManager.GoToState(c, "Unchecked", useTransitions);
             }
             else if (c.IsChecked.Value)
             {
