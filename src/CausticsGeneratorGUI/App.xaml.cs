@@ -82,9 +82,9 @@ namespace CausticsGeneratorGUI
                     if (attributes.Length > 0)
                     {
                         // This reads the file version, not the assembly version.
-                        AssemblyFileVersionAttribute copyrightAttribute = attributes[0] as AssemblyFileVersionAttribute;
+                        AssemblyFileVersionAttribute versionAttribute = attributes[0] as AssemblyFileVersionAttribute;
                         // If found, return the FileVersion attribute's version
-                        return copyrightAttribute.Version;
+                        return versionAttribute.Version;
                     }
                 }
 

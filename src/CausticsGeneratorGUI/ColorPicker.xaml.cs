@@ -37,7 +37,7 @@ namespace CausticsGeneratorGUI
             if (!colorPicker.isUserUpdate)
             {
                 var rgbColor = (Color)e.NewValue;
-                colorPicker.hslColor = HslColor.ConvertToHls(rgbColor);
+                colorPicker.hslColor = HslColor.ConvertToHsl(rgbColor);
                 // A new HslColor instance replaces the old one, so the handler must be attached
                 // again for further edits to reach Color.
                 colorPicker.hslColor.PropertyChanged += colorPicker.hslColor_PropertyChanged;

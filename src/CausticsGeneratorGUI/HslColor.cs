@@ -70,7 +70,7 @@ namespace CausticsGeneratorGUI
                 return q1 + (q2 - q1) * (240 - hue) / 60;
             return q1;
         }
-        public static HslColor ConvertToHls(Color color)
+        public static HslColor ConvertToHsl(Color color)
         {
             var r = color.R / 255.0;
             var g = color.G / 255.0;
@@ -100,14 +100,14 @@ namespace CausticsGeneratorGUI
             if (l <= 0.5) s = delta / (max + min);
             else s = delta / (2 - max - min);
 
-            var hue = (max - r) / delta;
-            var sat = (max - g) / delta;
-            var lig = (max - b) / delta;
+            var redDelta = (max - r) / delta;
+            var greenDelta = (max - g) / delta;
+            var blueDelta = (max - b) / delta;
             // The sector comes from the channel that is largest: red gives -60..60 degrees, green
             // 60..180 and blue 180..300.
-            if (r == max) h = lig - sat;
-            else if (g == max) h = 2 + hue - lig;
-            else h = 4 + sat - hue;
+            if (r == max) h = blueDelta - greenDelta;
+            else if (g == max) h = 2 + redDelta - blueDelta;
+            else h = 4 + greenDelta - redDelta;
 
             h = h * 60;
             // Negative angles from the red sector wrap into 0..360 before being scaled to 0..1.

@@ -188,11 +188,11 @@ namespace CausticsGeneratorGUI.CausticsGenerator
         /// </summary>
         public void BeginRenderFrame(int frameNumber)
         {
-            String voptions;
+            String options;
             RenderProcess renderProcess = null;
 
             // Setup options
-            voptions = (parameters.SaveAsBmpOutput ? "--bmp " : "") +
+            options = (parameters.SaveAsBmpOutput ? "--bmp " : "") +
                        (parameters.SaveAsHdrOutput ? "--hdr " : "") +
                        (parameters.SaveHeightMapOutput ? "--heightmap " : "") +
                        "--length " + parameters.FrameCount + " " +
@@ -219,7 +219,7 @@ namespace CausticsGeneratorGUI.CausticsGenerator
                 // Prepare process
                 Process process = new Process();
                 process.StartInfo.FileName = "CausticsGeneratorCmd.exe";
-                process.StartInfo.Arguments = voptions;
+                process.StartInfo.Arguments = options;
                 process.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
                 process.StartInfo.CreateNoWindow = true;
                 // All three streams are redirected. Stdout feeds the parser, and stdin is needed

@@ -33,11 +33,11 @@ namespace Microsoft.Windows.Controls
         {
             base.OnAttach(control);
             // The cast throws if the control is not a ProgressBar.
-            ProgressBar c = (ProgressBar) control;
+            ProgressBar progressBar = (ProgressBar) control;
 
             // Only IsIndeterminate changes trigger an update. Value changes leave the visual state
             // alone, since they do not select a different state.
-            VisualStateBehavior.AddValueChanged(ProgressBar.IsIndeterminateProperty, typeof(ProgressBar), c, UpdateStateHandler);
+            VisualStateBehavior.AddValueChanged(ProgressBar.IsIndeterminateProperty, typeof(ProgressBar), progressBar, UpdateStateHandler);
         }
 
         /// <summary>
@@ -47,9 +47,9 @@ namespace Microsoft.Windows.Controls
         protected override void OnDetach(Control control)
         {
             base.OnDetach(control);
-            ProgressBar c = (ProgressBar) control;
+            ProgressBar progressBar = (ProgressBar) control;
 
-            VisualStateBehavior.RemoveValueChanged(ProgressBar.IsIndeterminateProperty, typeof(ProgressBar), c, UpdateStateHandler);
+            VisualStateBehavior.RemoveValueChanged(ProgressBar.IsIndeterminateProperty, typeof(ProgressBar), progressBar, UpdateStateHandler);
         }
 
         /// <summary>
@@ -59,16 +59,16 @@ namespace Microsoft.Windows.Controls
         /// <param name="useTransitions">if transitions should be used</param>
         protected override void UpdateState(Control control, bool useTransitions)
         {
-            ProgressBar c = (ProgressBar) control;
+            ProgressBar progressBar = (ProgressBar) control;
 
             // Determinate is the default state, used whenever IsIndeterminate is false.
-            if (!c.IsIndeterminate)
+            if (!progressBar.IsIndeterminate)
             {
-                VisualStateManager.GoToState(c, "Determinate", useTransitions);
+                VisualStateManager.GoToState(progressBar, "Determinate", useTransitions);
             }
             else
             {
-                VisualStateManager.GoToState(c, "Indeterminate", useTransitions);
+                VisualStateManager.GoToState(progressBar, "Indeterminate", useTransitions);
             }
 
             // The base call runs after the progress state is set, so the states from

@@ -28,11 +28,11 @@ namespace Microsoft.Windows.Controls
             base.OnAttach(control);
             // The cast throws if the control is not a ToggleButton; TargetType names the only type
             // this behavior expects.
-            ToggleButton c = (ToggleButton) control;
+            ToggleButton toggleButton = (ToggleButton) control;
 
             // Every IsChecked change recomputes the visual state. OnDetach must pass the same
             // property, type, control and handler, or the handler is not removed.
-            VisualStateBehavior.AddValueChanged(ToggleButton.IsCheckedProperty, typeof(ToggleButton), c, UpdateStateHandler);
+            VisualStateBehavior.AddValueChanged(ToggleButton.IsCheckedProperty, typeof(ToggleButton), toggleButton, UpdateStateHandler);
         }
 
         /// <summary>
@@ -42,9 +42,9 @@ namespace Microsoft.Windows.Controls
         protected override void OnDetach(Control control)
         {
             base.OnDetach(control);
-            ToggleButton c = (ToggleButton) control;
+            ToggleButton toggleButton = (ToggleButton) control;
 
-            VisualStateBehavior.RemoveValueChanged(ToggleButton.IsCheckedProperty, typeof(ToggleButton), c, UpdateStateHandler);
+            VisualStateBehavior.RemoveValueChanged(ToggleButton.IsCheckedProperty, typeof(ToggleButton), toggleButton, UpdateStateHandler);
         }
 
         /// <summary>
@@ -59,23 +59,23 @@ namespace Microsoft.Windows.Controls
         /// </param>
         protected override void UpdateState(Control control, bool useTransitions)
         {
-            ToggleButton c = (ToggleButton) control;
+            ToggleButton toggleButton = (ToggleButton) control;
 
             // IsChecked is a nullable bool. Null, from a three-state button, maps to
             // Indeterminate (or Unchecked where the template has no Indeterminate state), true to
             // Checked and false to Unchecked.
-            if (c.IsChecked == null)
+            if (toggleButton.IsChecked == null)
             {
-                if (!VisualStateManager.GoToState(c, "Indeterminate", useTransitions))
-                    VisualStateManager.GoToState(c, "Unchecked", useTransitions);
+                if (!VisualStateManager.GoToState(toggleButton, "Indeterminate", useTransitions))
+                    VisualStateManager.GoToState(toggleButton, "Unchecked", useTransitions);
             }
-            else if (c.IsChecked.Value)
+            else if (toggleButton.IsChecked.Value)
             {
-                VisualStateManager.GoToState(c, "Checked", useTransitions);
+                VisualStateManager.GoToState(toggleButton, "Checked", useTransitions);
             }
             else
             {
-                VisualStateManager.GoToState(c, "Unchecked", useTransitions);
+                VisualStateManager.GoToState(toggleButton, "Unchecked", useTransitions);
             }
 
             // The base call runs last, so the states from ButtonBaseBehavior are applied after the
