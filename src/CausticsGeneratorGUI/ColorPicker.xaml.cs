@@ -71,7 +71,7 @@ namespace CausticsGeneratorGUI
         {
             // The hue strip is 128 units tall; half the cursor height is subtracted so the arrow's
             // midpoint sits on the hue. Hue 0.5 gives 64 - 4 = 60.
-            get { return (int)(hslColor.Hue * (128 - 0) - LeftHueCursor.Height / 2); }
+            get { return (int)(hslColor.Hue * 128 - LeftHueCursor.Height / 2); }
             set { }
         }
 
@@ -80,13 +80,13 @@ namespace CausticsGeneratorGUI
             // Inverts the mouse mapping Lightness = (1 - y/128) * (1 - x/256), with x/256 equal to
             // Saturation/2, to recover y. Saturation 1 and lightness 0.25 give y = 64, so the
             // cursor's top is at 60.
-            get { return (int)((1 - hslColor.Lightness / (1 - hslColor.Saturation / 2)) * (128 - 0) - ColorCursor.Height / 2); }
+            get { return (int)((1 - hslColor.Lightness / (1 - hslColor.Saturation / 2)) * 128 - ColorCursor.Height / 2); }
             set { }
         }
 
         public int SaturationPosition
         {
-            get { return (int)(hslColor.Saturation * (128 - 0) - ColorCursor.Width / 2); }
+            get { return (int)(hslColor.Saturation * 128 - ColorCursor.Width / 2); }
             set { }
         }
 
@@ -151,8 +151,8 @@ namespace CausticsGeneratorGUI
             if (e.LeftButton == MouseButtonState.Pressed)
             {
                 int x, y;
-                x = (int)e.GetPosition(((Canvas)sender)).X;
-                y = (int)e.GetPosition(((Canvas)sender)).Y;
+                x = (int)e.GetPosition((Canvas)sender).X;
+                y = (int)e.GetPosition((Canvas)sender).Y;
                 // Positions are clamped to 0..128 so dragging past the edge under capture keeps
                 // all values in range.
                 x = Math.Min(128, Math.Max(0, x));
@@ -168,8 +168,8 @@ namespace CausticsGeneratorGUI
         void ColorSelector_MouseDown(object sender, MouseButtonEventArgs e)
         {
             int x, y;
-            x = (int)e.GetPosition(((Canvas)sender)).X;
-            y = (int)e.GetPosition(((Canvas)sender)).Y;
+            x = (int)e.GetPosition((Canvas)sender).X;
+            y = (int)e.GetPosition((Canvas)sender).Y;
             x = Math.Min(128, Math.Max(0, x));
             y = Math.Min(128, Math.Max(0, y));
             hslColor.Lightness = (1 - y / 128.0) * (1 - x / 256.0);
@@ -188,7 +188,7 @@ namespace CausticsGeneratorGUI
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                int y = (int)e.GetPosition(((Canvas)sender)).Y;
+                int y = (int)e.GetPosition((Canvas)sender).Y;
                 y = Math.Min(128, Math.Max(0, y));
                 hslColor.Hue = y / 128.0;
             }
@@ -196,7 +196,7 @@ namespace CausticsGeneratorGUI
 
         void HueCursor_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            int y = (int)e.GetPosition(((Canvas)sender)).Y;
+            int y = (int)e.GetPosition((Canvas)sender).Y;
             y = Math.Min(128, Math.Max(0, y));
             hslColor.Hue = y / 128.0;
             // Capture keeps MouseMove coming while the drag leaves the strip, until MouseUp

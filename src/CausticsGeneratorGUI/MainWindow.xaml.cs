@@ -358,8 +358,7 @@ namespace CausticsGeneratorGUI
             {
                 if (serializer.CanDeserialize(xr) == true)
                 {
-                    ProjectSerializer project = new ProjectSerializer();
-                    project = (ProjectSerializer)serializer.Deserialize(xr);
+                    ProjectSerializer project = (ProjectSerializer)serializer.Deserialize(xr);
                     // The values are copied into the existing Parameters object, which parameterView
                     // is already bound to.
                     project.SetData(this);

@@ -257,7 +257,7 @@ namespace CausticsGeneratorGUI.CausticsGenerator
 
             catch (Exception exception)
             {
-                MessageBox.Show("Failed to launch external renderer CausticsGeneratorCmd.exe\n\n" + exception.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Failed to launch external renderer CausticsGeneratorCmd.exe\n\n" + exception.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
                 // The frame never started, so it ends here as it would at the end of its output.
                 if (renderProcess != null)
